@@ -17,6 +17,8 @@ namespace CheckPoint.Helpers
         public static string NombreMarcaje = String.Empty;
         public static string HoraMarcaje = String.Empty;
         public static bool IsLogged = false;
+        /* the gateway's address: setting CHECKPOINT_GATEWAY, else the company's */
+        private static string GatewayAddress => Environment.GetEnvironmentVariable("CHECKPOINT_GATEWAY") ?? "https://gateway.example:81";
         public NetworkHelper()
         {
             Connectivity.ConnectivityChanged += Connectivity_ConnectivityChanged;
@@ -61,7 +63,7 @@ namespace CheckPoint.Helpers
         public static async Task<DatosLogin> MakeLoginRequest(Login login)
         {
             //En un primer contacto realiza el login solo para obtener el ticket
-            Uri request_uri1 = new Uri("https://gateway.example:81/login");
+            Uri request_uri1 = new Uri(GatewayAddress + "/login");
             using (HttpClient client = new HttpClient() { Timeout = TimeSpan.FromMinutes(1) })
             {
                 StringContent stringContent = new StringContent(JsonConvert.SerializeObject(login), Encoding.UTF8, "application/json");
@@ -94,7 +96,7 @@ namespace CheckPoint.Helpers
             cookies = new CookieContainer();
             HttpClientHandler httpHandler = new HttpClientHandler { CookieContainer = cookies, UseCookies = true };
 
-            Uri request_uri2 = new Uri("https://gateway.example:81/Login");
+            Uri request_uri2 = new Uri(GatewayAddress + "/Login");
             HttpClient client2 = new HttpClient(httpHandler);
             client2.Timeout = TimeSpan.FromMinutes(1);
             using (client2)
@@ -127,7 +129,7 @@ namespace CheckPoint.Helpers
         {
             //Con las cookies obtenidas en el login envio los datos de marcaje
             HttpClientHandler httpHandler = new HttpClientHandler { UseCookies = true, CookieContainer = cookies };
-            Uri request_uri3 = new Uri("https://gateway.example:81/Mark");
+            Uri request_uri3 = new Uri(GatewayAddress + "/Mark");
             HttpClient client3 = new HttpClient(httpHandler);
             client3.Timeout = TimeSpan.FromMinutes(1);
             using (client3)

@@ -1,7 +1,6 @@
 #pragma warning disable 1591
 
 namespace CheckPoint.Droid {
-    [System.CodeDom.Compiler.GeneratedCodeAttribute("Xamarin.Android.Build.Tasks", "12.2.4.160")]
     public partial class Resource {
         public partial class Style {
             
