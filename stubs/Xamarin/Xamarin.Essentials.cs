@@ -1,28 +1,64 @@
 // Stand-in for Xamarin.Essentials: preferences kept in a file under the user's local application data folder,
-// a connection that the device host switches, the stand-in device's display and versions, and its vibration.
+// secure storage in a file of its own beside it (the device's keystore is not rebuilt), a connection that the
+// device host switches, the stand-in device's display and versions, and its vibration.
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Threading.Tasks;
 using Newtonsoft.Json;
 
 namespace Xamarin.Essentials
 {
     public static class Preferences
     {
-        private static string FilePath => Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create), "checkpoint.preferences.json");
+        private static readonly KeyFile Values = new KeyFile("checkpoint.preferences.json");
 
-        public static string Get(string key, string defaultValue) => Read().TryGetValue(key, out var value) ? value : defaultValue;
+        public static string Get(string key, string defaultValue) => Values.Get(key, defaultValue);
 
-        public static void Set(string key, string value)
+        public static void Set(string key, string value) => Values.Set(key, value);
+
+        public static void Clear() => Values.Clear();
+    }
+
+    public static class SecureStorage
+    {
+        private static readonly KeyFile Values = new KeyFile("checkpoint.securestorage.json");
+
+        public static Task<string> GetAsync(string key) => Task.FromResult(Values.Get(key, null));
+
+        public static Task SetAsync(string key, string value)
         {
-            var preferences = Read();
-            preferences[key] = value;
-            File.WriteAllText(FilePath, JsonConvert.SerializeObject(preferences));
+            Values.Set(key, value);
+            return Task.CompletedTask;
         }
 
-        public static void Clear() => File.Delete(FilePath);
+        public static void RemoveAll() => Values.Clear();
+    }
 
-        private static Dictionary<string, string> Read() =>
+    /* keys and values kept as JSON in a file of the local application data folder */
+    internal class KeyFile
+    {
+        private readonly string name;
+
+        public KeyFile(string name)
+        {
+            this.name = name;
+        }
+
+        private string FilePath => Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create), name);
+
+        public string Get(string key, string defaultValue) => Read().TryGetValue(key, out var value) ? value : defaultValue;
+
+        public void Set(string key, string value)
+        {
+            var values = Read();
+            values[key] = value;
+            File.WriteAllText(FilePath, JsonConvert.SerializeObject(values));
+        }
+
+        public void Clear() => File.Delete(FilePath);
+
+        private Dictionary<string, string> Read() =>
             File.Exists(FilePath) ? JsonConvert.DeserializeObject<Dictionary<string, string>>(File.ReadAllText(FilePath)) : new Dictionary<string, string>();
     }
 
@@ -76,8 +112,22 @@ namespace Xamarin.Essentials
     public static class DeviceInfo
     {
         public static string Model => "CheckPoint stand-in device";
-        public static string Platform => "Android";
+        public static DevicePlatform Platform => DevicePlatform.Android;
         public static string VersionString => "11";
+    }
+
+    public struct DevicePlatform
+    {
+        private readonly string name;
+
+        private DevicePlatform(string name)
+        {
+            this.name = name;
+        }
+
+        public static DevicePlatform Android => new DevicePlatform("Android");
+
+        public override string ToString() => name;
     }
 
     public static class AppInfo

@@ -1,5 +1,6 @@
 using System.Linq;
 using CheckPoint.Models;
+using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xunit;
 
@@ -37,6 +38,10 @@ namespace CheckPoint.Tests
             Assert.Contains("[page] MarkingPage", kiosk.SignIn("acme", "jefe", "1234"));
             Assert.Equal("jefe", Login.Get().usuario);
             Assert.Contains("E001", LogoClass.GetList());
+            Assert.Equal("*", Preferences.Get("geolocation", ""));
+            /* the password is in secure storage only */
+            Assert.Equal("", Login.Get().clave);
+            Assert.Null(Preferences.Get("password", null));
         }
 
         [Fact]
@@ -55,7 +60,7 @@ namespace CheckPoint.Tests
             var kiosk = new Kiosk();
             kiosk.Do("tap Remember credentials");
             kiosk.SignIn("acme", "jefe", "1234");
-            Assert.Contains("entry User: jefe", new Kiosk(newDevice: false).Do("screen"));
+            Assert.Contains("entry User: jefe\n  entry Password: ****", new Kiosk(newDevice: false).Do("screen"));
 
             kiosk = new Kiosk();
             kiosk.SignIn("acme", "jefe", "1234");
@@ -89,15 +94,18 @@ namespace CheckPoint.Tests
         }
 
         [Fact]
-        public void SignInOffline_OnlyAsTheLastUser()
+        public void SignInOffline_OnlyAsTheLastManager_WithTheSamePassword()
         {
             var kiosk = new Kiosk();
             kiosk.SignIn("acme", "jefe", "1234");
             App.AutorizedUsers = null;
             kiosk = new Kiosk(newDevice: false);
+            kiosk.SignIn("acme", "jefe", "9999");
+            kiosk.SignIn("acme", "ventas", "5678");
             kiosk.Do("network off");
 
             Assert.Contains("[alert] Offline not available", kiosk.SignIn("acme", "ventas", "5678"));
+            Assert.Contains("[alert] Offline not available", kiosk.SignIn("acme", "jefe", "9999"));
             Assert.Contains("[page] MarkingPage", kiosk.SignIn("acme", "jefe", "1234"));
             Assert.Contains("E003", App.AutorizedUsers);
         }
@@ -126,6 +134,23 @@ namespace CheckPoint.Tests
         }
 
         [Fact]
+        public void Sync_KeepsTheMarksNotSent_AndALoginWithoutMarkBreaksNothing()
+        {
+            var kiosk = new Kiosk();
+            kiosk.SignIn("acme", "jefe", "1234");
+            foreach (var usuario in new[] { "E001", "E999", "E002" })
+            {
+                Login.InsertForStorage(new Login { empresa = "acme", usuario = usuario, clave = "", device_id = "app=2" });
+            }
+            Mark.Insert(new Mark { hora = "20261211080000" });
+            Mark.Insert(new Mark { hora = "20261211080100" });
+
+            Assert.Contains("[toast] Sync completed  -Correct marks: 1  -Incorrect marks: 1", kiosk.Do("tap logout", "wait 2"));
+            Assert.Equal("E999", Login.GetAll().Single().usuario);
+            Assert.Equal("20261211080100", Mark.Get().Single().hora);
+        }
+
+        [Fact]
         public void TabletScan_GoesThroughZXing_ToTheGateway()
         {
             var kiosk = new Kiosk(tablet: true);
@@ -146,6 +171,7 @@ namespace CheckPoint.Tests
             kiosk.Do("tap Scan");
 
             Assert.Contains("[alert] Error: QR no valido", kiosk.Do("scan alritec/A101"));
+            Assert.Contains("[alert] Error: QR no valido", kiosk.Do("scan " + Kiosk.Encrypt("alritec/A101")));
             Assert.Contains("[sound] ok.wav", kiosk.Do("scan " + Kiosk.Encrypt("1|Puig, Laia|401|alritec/A101").Replace('+', ' ')));
             Assert.Contains(Gateway.Marks, m => m.StartsWith("[mark] alritec A101 Puig, Laia"));
         }

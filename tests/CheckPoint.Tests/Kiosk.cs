@@ -36,7 +36,12 @@ namespace CheckPoint.Tests
         public Kiosk(bool tablet = false, bool newDevice = true)
         {
             if (newDevice)
+            {
                 Preferences.Clear();
+                SecureStorage.RemoveAll();
+            }
+            /* the last start's toasts go to its own output */
+            Connectivity.Switch(NetworkAccess.Internet);
             Console.SetOut(output);
             device = new DeviceHost(tablet);
         }

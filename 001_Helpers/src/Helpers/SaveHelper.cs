@@ -14,7 +14,7 @@ namespace CheckPoint.Helpers
         {
             Preferences.Set("host", host);
             Preferences.Set("user", user);
-            Preferences.Set("password", pass);
+            SecureStorage.SetAsync("password", pass).Wait();
         }
 
         public async static Task<Boolean> SaveClockingUserAsync(string result)

@@ -30,7 +30,7 @@ namespace CheckPoint.Models
                 usuario = user,
                 clave = pass,
                 device_id = DeviceInfo.Model,
-                platform = DeviceInfo.Platform,
+                platform = DeviceInfo.Platform.ToString(),
                 app_version = AppInfo.VersionString,
                 device_version = DeviceInfo.VersionString,
                 language = CultureInfo.CurrentCulture.TwoLetterISOLanguageName,
@@ -38,8 +38,13 @@ namespace CheckPoint.Models
             };
         }
 
-        /* the signed-in manager's login, kept for the offline sign-in */
-        public static void Insert(Login login) => Storage.Save("login", login);
+        /* the signed-in manager's login, kept for the offline sign-in; its password is kept in secure storage */
+        public static void Insert(Login login)
+        {
+            var kept = (Login)login.MemberwiseClone();
+            kept.clave = "";
+            Storage.Save("login", kept);
+        }
 
         public static Login Get() => Storage.Load<Login>("login");
 

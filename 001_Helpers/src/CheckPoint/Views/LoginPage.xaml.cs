@@ -164,7 +164,7 @@ namespace CheckPoint.Views
 
                 Host = Preferences.Get("host", "");
                 User = Preferences.Get("user", "");
-                Pass = Preferences.Get("password", "");
+                Pass = SecureStorage.GetAsync("password").Result;
             }
             else
             {
@@ -202,7 +202,7 @@ namespace CheckPoint.Views
                         LoginPageText.AllertConfirm ?? "");
 
                     var loginUser = Preferences.Get("user", "");
-                    if (User.Equals(loginUser))
+                    if (User.Equals(loginUser) && Pass.Equals(await SecureStorage.GetAsync("password")))
                     {
                         IsActivityIndicatorRunning = false;
 
@@ -224,9 +224,6 @@ namespace CheckPoint.Views
                     var newLogin = Models.Login.CreateLogin(User, Host, Pass);
 
                     App.StaticLogin = newLogin;
-
-                    /* save the new login data */
-                    SaveHelper.SaveLoginDataForNextTime(Host, User, Pass);
 
                     /* Insert when run out of charge */
                     Models.Login.Insert(App.StaticLogin);
@@ -251,6 +248,8 @@ namespace CheckPoint.Views
 
                         if (response.funciones != null)
                         {
+                            Preferences.Set("geolocation", "");
+
                             foreach (var func in response.funciones)
                             {
                                 if (func.Equals("manager"))
@@ -269,14 +268,14 @@ namespace CheckPoint.Views
                                 {
                                     Preferences.Set("online", func);
                                 }
-
-                                Preferences.Set("geolocation", "");
                             }
                         }
 
                         if (allowEnter)
                         {
                             IsActivityIndicatorRunning = false;
+                            /* save the new login data */
+                            SaveHelper.SaveLoginDataForNextTime(Host, User, Pass);
                             /* set the host into backup */
                             DeviceInfoModel.Host = host;
                             /* Go to Main Page */
@@ -423,11 +422,20 @@ namespace CheckPoint.Views
             SyncStackLayout.IsVisible = true;
             IsLoginButtonActive = false;
 
+            /* the marks not sent are kept for the next sync */
+            var unsentLogins = new System.Collections.Generic.List<Models.Login>();
+            var unsentMarks = new System.Collections.Generic.List<Mark>();
+
             try
             {
                 var loginList = Models.Login.GetAll();
                 var markList = Mark.Get();
                 var login = Models.Login.Get();
+                /* each login is sent with the mark at its place */
+                var pairs = System.Math.Min(loginList.Count, markList.Count);
+
+                unsentLogins.AddRange(loginList.GetRange(0, pairs));
+                unsentMarks.AddRange(markList.GetRange(0, pairs));
 
                 /* when data base of login or mark are empty, the hide the animation loading*/
                 if (loginList.Count == 0 || markList.Count == 0 || login == null)
@@ -440,7 +448,7 @@ namespace CheckPoint.Views
                 var valideNumber = 0;
                 var invalidNumber = 0;
 
-                for (var i = 0; i < loginList.Count; i++)
+                for (var i = 0; i < pairs; i++)
                 {
                     var okLogin = await NetworkHelper.SendRequestServerLoginAsync(loginList[i]);
                     var okMark = await NetworkHelper.SendRequestServerMark(markList[i]);
@@ -451,6 +459,8 @@ namespace CheckPoint.Views
                     if (okLogin && okMark)
                     {
                         valideNumber++;
+                        unsentLogins.Remove(loginList[i]);
+                        unsentMarks.Remove(markList[i]);
                     }
                     else
                     {
@@ -475,6 +485,8 @@ namespace CheckPoint.Views
             {
                 Mark.Clear();
                 Models.Login.DeleteAll();
+                unsentLogins.ForEach(Models.Login.InsertForStorage);
+                unsentMarks.ForEach(Mark.Insert);
             }
 
             IsLoginButtonActive = true;

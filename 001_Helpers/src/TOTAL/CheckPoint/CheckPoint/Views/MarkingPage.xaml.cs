@@ -232,6 +232,7 @@ namespace CheckPoint.Views
                             }
                         }
                         substringDecrypt = CryptoHelper.Decrypt(new string(ChainDecrypt), "YOUR_DECRYPTION_KEY", "0000000000000000");
+                        lectura = substringDecrypt.Split('|')[3].Split('/');
                     }
                     catch
                     {
@@ -240,7 +241,6 @@ namespace CheckPoint.Views
                         ActivityIndicator.IsRunning = false;
                         return;
                     }
-                    lectura = substringDecrypt.Split('|')[3].Split('/');
 
                 }
                 else
@@ -361,6 +361,9 @@ namespace CheckPoint.Views
         {
             Device.BeginInvokeOnMainThread(async () => {
 
+                //Pausar el escaneo mientras se trata el código
+                ZXingQrCodeReader.IsScanning = false;
+
                 ActivityIndicator.IsRunning = true;
                 string result = string.Empty;
 
@@ -404,15 +407,15 @@ namespace CheckPoint.Views
                             }
                         }
                         substringDecrypt = CryptoHelper.Decrypt(new string(ChainDecrypt), "YOUR_DECRYPTION_KEY", "0000000000000000");
+                        lectura = substringDecrypt.Split('|')[3].Split('/');
                     }
                     catch
                     {
                         await DisplayAlert("Error", "QR no valido", "Ok");
                         ActivityIndicator.IsRunning = false;
-                        Methods.SetIsScanning(true);
+                        ZXingQrCodeReader.IsScanning = true;
                         return;
                     }
-                    lectura = substringDecrypt.Split('|')[3].Split('/');
 
                 }
                 else
