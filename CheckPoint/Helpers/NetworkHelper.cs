@@ -63,13 +63,13 @@ namespace CheckPoint.Helpers
         public static async Task<DatosLogin> MakeLoginRequest(Login login)
         {
             //En un primer contacto realiza el login solo para obtener el ticket
-            Uri request_uri1 = new Uri(GatewayAddress + "/login");
+            Uri requestUri = new Uri(GatewayAddress + "/login");
             using (HttpClient client = new HttpClient() { Timeout = TimeSpan.FromMinutes(1) })
             {
                 StringContent stringContent = new StringContent(JsonConvert.SerializeObject(login), Encoding.UTF8, "application/json");
                 try
                 {
-                    HttpResponseMessage response = await client.PostAsync(request_uri1, stringContent);
+                    HttpResponseMessage response = await client.PostAsync(requestUri, stringContent);
 
                     if (response.StatusCode == HttpStatusCode.OK)
                         return JsonConvert.DeserializeObject<DatosLogin>(await response.Content.ReadAsStringAsync());
@@ -96,15 +96,13 @@ namespace CheckPoint.Helpers
             cookies = new CookieContainer();
             HttpClientHandler httpHandler = new HttpClientHandler { CookieContainer = cookies, UseCookies = true };
 
-            Uri request_uri2 = new Uri(GatewayAddress + "/Login");
-            HttpClient client2 = new HttpClient(httpHandler);
-            client2.Timeout = TimeSpan.FromMinutes(1);
-            using (client2)
+            Uri requestUri = new Uri(GatewayAddress + "/Login");
+            using (HttpClient client = new HttpClient(httpHandler) { Timeout = TimeSpan.FromMinutes(1) })
             {
                 StringContent stringContent = new StringContent(JsonConvert.SerializeObject(login), Encoding.UTF8, "application/json");
                 try
                 {
-                    HttpResponseMessage response = await client2.PostAsync(request_uri2, stringContent);
+                    HttpResponseMessage response = await client.PostAsync(requestUri, stringContent);
 
                     if (response.StatusCode == HttpStatusCode.OK)
                     {
@@ -125,21 +123,19 @@ namespace CheckPoint.Helpers
             }
         }
 
-        public static async Task<Boolean> SendRequestServerMark(Mark log)
+        public static async Task<Boolean> SendRequestServerMark(Mark mark)
         {
             //Con las cookies obtenidas en el login envio los datos de marcaje
             HttpClientHandler httpHandler = new HttpClientHandler { UseCookies = true, CookieContainer = cookies };
-            Uri request_uri3 = new Uri(GatewayAddress + "/Mark");
-            HttpClient client3 = new HttpClient(httpHandler);
-            client3.Timeout = TimeSpan.FromMinutes(1);
-            using (client3)
+            Uri requestUri = new Uri(GatewayAddress + "/Mark");
+            using (HttpClient client = new HttpClient(httpHandler) { Timeout = TimeSpan.FromMinutes(1) })
             {
-                StringContent stringContent = new StringContent(JsonConvert.SerializeObject(log), Encoding.UTF8, "application/json");
+                StringContent stringContent = new StringContent(JsonConvert.SerializeObject(mark), Encoding.UTF8, "application/json");
 
-                HoraMarcaje = log.hora;
+                HoraMarcaje = mark.hora;
                 try
                 {
-                    HttpResponseMessage response = await client3.PostAsync(request_uri3, stringContent);
+                    HttpResponseMessage response = await client.PostAsync(requestUri, stringContent);
 
                     if (response.StatusCode == HttpStatusCode.OK)
                         return true;
