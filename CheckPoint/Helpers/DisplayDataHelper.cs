@@ -15,10 +15,10 @@ namespace CheckPoint.Helpers
             var hours = dataBrute.Substring(8, 2);
             var min = dataBrute.Substring(10, 2);
 
-            var floatHour = Convert.ToInt32(hours);
+            var hourNumber = Convert.ToInt32(hours);
             var period = " AM";
 
-            if (floatHour >= 12)
+            if (hourNumber >= 12)
                 period = " PM";
             
             var dataCompleta = hours + ":" + min + period;

@@ -17,7 +17,7 @@ namespace CheckPoint.Helpers
             SecureStorage.SetAsync("password", pass).Wait();
         }
 
-        public async static Task<Boolean> SaveClockingUserAsync(string result)
+        public async static Task<Boolean> SaveClockingUserAsync(string userCode)
         {
             //objeto marcaje
             Mark mark = new Mark()
@@ -35,7 +35,7 @@ namespace CheckPoint.Helpers
             var login = new Login()
             {
                 empresa = App.StaticLogin.empresa,
-                usuario = result,
+                usuario = userCode,
                 clave = "",
                 device_id = "app=2",
                 platform = App.StaticLogin.platform,
@@ -68,7 +68,7 @@ namespace CheckPoint.Helpers
                 return false;
             }     
         }
-        public static Boolean SaveClockingUserAsyncOffline(string result)
+        public static Boolean SaveClockingUserOffline(string userCode)
         {
             //objeto marcaje
             Mark mark = new Mark()
@@ -88,7 +88,7 @@ namespace CheckPoint.Helpers
             var login = new Login()
             {
                 empresa = App.StaticLogin.empresa,
-                usuario = result,
+                usuario = userCode,
                 clave = "",
                 device_id = "app=2",
                 platform = App.StaticLogin.platform,

@@ -223,7 +223,7 @@ namespace CheckPoint.Views
                 {
                     try
                     {
-                        char[] ChainDecrypt = result.ToString().ToCharArray();
+                        char[] ChainDecrypt = result.ToCharArray();
                         for (int i = 0; i < ChainDecrypt.Length; i++)
                         {
                             if (ChainDecrypt[i] == ' ')
@@ -323,7 +323,7 @@ namespace CheckPoint.Views
                 }
                 else
                 {
-                    if (SaveHelper.SaveClockingUserAsyncOffline(lectura[1]))
+                    if (SaveHelper.SaveClockingUserOffline(lectura[1]))
                     {
                         var player = CrossSimpleAudioPlayer.Current;
                         player.Load("ok.wav");
@@ -398,7 +398,7 @@ namespace CheckPoint.Views
                 {
                     try
                     {
-                        char[] ChainDecrypt = result.ToString().ToCharArray();
+                        char[] ChainDecrypt = result.ToCharArray();
                         for (int i = 0; i < ChainDecrypt.Length; i++)
                         {
                             if (ChainDecrypt[i] == ' ')
@@ -494,7 +494,7 @@ namespace CheckPoint.Views
                 }
                 else
                 {
-                    if (SaveHelper.SaveClockingUserAsyncOffline(lectura[1]))
+                    if (SaveHelper.SaveClockingUserOffline(lectura[1]))
                     {
                         var player = CrossSimpleAudioPlayer.Current;
                         player.Load("ok.wav");
